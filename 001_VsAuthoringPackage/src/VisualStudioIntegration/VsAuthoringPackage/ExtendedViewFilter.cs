@@ -4,6 +4,7 @@ using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.VisualStudio.TextManager.Interop;
 using Microsoft.VisualStudio.Package;
 using Microsoft.VisualStudio;
+using Microsoft.VisualStudio.OLE.Interop;
 using EnvDTE;
 using Microsoft.Modeling.Authoring;
 using System.Collections.Generic;
@@ -91,6 +92,7 @@ namespace Microsoft.Modeling.Languages.Tools
                     if (!declaration.Filename.EndsWith(".dll"))
                         items.Add(new AuthoringObject(declaration, extSource, token));
                 }
+                items.Sort(this);
                 if (items.Count == 1)
                 {
                     DTE dte = (DTE)extSource.ExtLanguageService.GetService(typeof(DTE));
@@ -133,6 +135,7 @@ namespace Microsoft.Modeling.Languages.Tools
                 List<SimpleObjectListItem> items = new List<SimpleObjectListItem>();
                 foreach (ISourceLocation reference in references)
                     items.Add(new AuthoringObject(reference, extSource, token));
+                items.Sort(this);
                 InvokeVsSymbolSearch(extSource.ExtLanguageService.Package.Library, items);
             }
         }

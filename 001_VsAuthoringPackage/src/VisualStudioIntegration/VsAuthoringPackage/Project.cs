@@ -399,18 +399,15 @@ namespace Microsoft.Modeling.Languages.Tools
         private void SetSampleParser()
         {
             bool sam = false;
-            if (dynamicParserDefinition == null)
+            foreach (KeyValuePair<string, FileSource> source in sources)
             {
-                foreach (KeyValuePair<string, FileSource> source in sources)
-                {
-                    string filename = source.Key;
-                    if (filename.EndsWith(".zed"))
-                        dynamicParserDefinition = source.Value;
-                    if (filename.EndsWith(".sam"))
-                        sam = true;
-                    if (filename.EndsWith(".ast"))
-                        astText = source.Value;
-                }
+                string filename = source.Key;
+                if (filename.EndsWith(".zed"))
+                    dynamicParserDefinition = source.Value;
+                if (filename.EndsWith(".sam"))
+                    sam = true;
+                if (filename.EndsWith(".ast"))
+                    astText = source.Value;
             }
             if (!sam)
                 dynamicParserDefinition = null;
@@ -669,6 +666,7 @@ namespace Microsoft.Modeling.Languages.Tools
             {
                 FileSource newSource = new FileSource(canonicalName, package.GetContentType(canonicalName), itemidAdded);
                 sources.Add(canonicalName, newSource);
+                sourcesById.Add(itemidAdded, newSource);
             }
 
             UpdateProject();
@@ -683,6 +681,12 @@ namespace Microsoft.Modeling.Languages.Tools
         /// <returns>If the method succeeds, it returns S_OK. If it fails, it returns an error code.</returns>
         int IVsHierarchyEvents.OnItemDeleted(uint itemid)
         {
+            FileSource deleted;
+            if (sourcesById.TryGetValue(itemid, out deleted))
+            {
+                sourcesById.Remove(itemid);
+                sources.Remove(deleted.Filename);
+            }
             UpdateProject();
             return VSConstants.S_OK;
         }
