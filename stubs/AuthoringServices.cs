@@ -42,28 +42,10 @@ namespace Microsoft.Modeling.Authoring
         public string Text { get; private set; }
     }
 
-    /// <summary>
-    /// A 0-based place in a unit.
-    /// </summary>
-    public struct SourcePosition
-    {
-        readonly int line;
-        readonly int column;
-
-        public SourcePosition(int line, int column)
-        {
-            this.line = line;
-            this.column = column;
-        }
-
-        public int Line { get { return this.line; } }
-        public int Column { get { return this.column; } }
-    }
-
     public interface ISourceLocation
     {
         string Filename { get; }
-        SourcePosition Position { get; }
+        AuthoringServices.SourcePoint Position { get; }
     }
 
     /// <summary>
@@ -128,6 +110,9 @@ namespace Microsoft.Modeling.Authoring
 
         public delegate void ProcessAst(object ast);
 
+        /// <summary>
+        /// A 0-based place in a unit.
+        /// </summary>
         public struct SourcePoint
         {
             public int line;
@@ -138,6 +123,9 @@ namespace Microsoft.Modeling.Authoring
                 this.line = line;
                 this.column = column;
             }
+
+            public int Line { get { return this.line; } }
+            public int Column { get { return this.column; } }
         }
 
         public event UpdateProjectEventHandler OnUpdateProject;
@@ -266,13 +254,13 @@ namespace Microsoft.Modeling.Authoring
             public Occurrence(string filename, int line, int column, string text, bool isDeclaration)
             {
                 this.Filename = filename;
-                this.Position = new SourcePosition(line, column);
+                this.Position = new SourcePoint(line, column);
                 this.Text = text;
                 this.IsDeclaration = isDeclaration;
             }
 
             public string Filename { get; private set; }
-            public SourcePosition Position { get; private set; }
+            public SourcePoint Position { get; private set; }
             public string Text { get; private set; }
             public bool IsDeclaration { get; private set; }
 

@@ -11,14 +11,14 @@ namespace Microsoft.Modeling.Languages.VsAuthoringPackage
     /// </summary>
     abstract class SimpleObjectListItem
     {
-        protected SimpleObjectListItem(string fileName, SourcePosition position)
+        protected SimpleObjectListItem(string fileName, AuthoringServices.SourcePoint position)
         {
             this.FileName = fileName;
             this.Position = position;
         }
 
         public string FileName { get; private set; }
-        public SourcePosition Position { get; private set; }
+        public AuthoringServices.SourcePoint Position { get; private set; }
 
         /// <summary>
         /// The item's text in the list: file(line,column), counted from 1 as the editor shows them.
