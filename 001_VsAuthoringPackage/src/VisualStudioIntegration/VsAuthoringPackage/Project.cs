@@ -125,14 +125,12 @@ namespace Microsoft.Modeling.Languages.Tools
         private void ProcessSampleAst(object ast)
         {
             Stack<object> stack = new Stack<object>();
-            int i = 0, j = 0;
+            int line = 0, column = 0;
             if (ast != null && astText != null && astText.Buffer != null)
             {
                 StringWriter writer = new StringWriter(CultureInfo.InvariantCulture);
-                i = 0;
-                j = 0;
                 sampleRoot = ast as SourceTerm;
-                PrintAndGather(SourceTermAdapter.Instance, writer, stack, 2, int.MaxValue, ast, ref i, ref j);
+                PrintAndGather(SourceTermAdapter.Instance, writer, stack, 2, int.MaxValue, ast, ref line, ref column);
                 dispatcher.Invoke(delegate
                 {
                     astText.Buffer.SetText(writer.ToString());
@@ -212,12 +210,12 @@ namespace Microsoft.Modeling.Languages.Tools
                 }
                 writer.Write(']');
                 column = column + 1;
-                SourceTerm th = term as SourceTerm;
-                if (th != null && sampleRoot != null)
+                SourceTerm sourceTerm = term as SourceTerm;
+                if (sourceTerm != null && sampleRoot != null)
                 {
                     AuthoringServices.SourcePoint end = new AuthoringServices.SourcePoint(line, column);
                     Interval<AuthoringServices.SourcePoint> interval = new Interval<AuthoringServices.SourcePoint>(begin, end);
-                    sampleToAst[th] = interval;
+                    sampleToAst[sourceTerm] = interval;
                 }
             }
             else if (term is IEnumerable && !(term is string))
@@ -493,7 +491,6 @@ namespace Microsoft.Modeling.Languages.Tools
             IVsTextView view = source.PrimaryView();
             if (view != null)
             {
-                IntPtr hview = view.GetWindowHandle();
                 int minLine;
                 int maxLine;
                 int visibleLines;
@@ -578,7 +575,7 @@ namespace Microsoft.Modeling.Languages.Tools
                         if (childId != VSConstants.VSITEMID_NIL)
                         {
                             // recursive dive into the child subtree
-                            TraverseHierarchyForSourceFiles(GetItemId(value));
+                            TraverseHierarchyForSourceFiles(childId);
                         }
                     }
                 }
