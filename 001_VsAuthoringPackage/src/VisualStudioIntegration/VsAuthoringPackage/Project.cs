@@ -288,20 +288,20 @@ namespace Microsoft.Modeling.Languages.Tools
 
         #region Misc Approaches
 
-        Microsoft.Modeling.Structures.SourceTerm FindInnerEnclosingTerm(IEnumerable e, int line, int column)
+        SourceTerm FindInnerEnclosingTerm(IEnumerable e, int line, int column)
         {
             foreach (object value in e)
             {
                 IEnumerable innerValues = value as IEnumerable;
                 if (innerValues != null)
                 {
-                    Microsoft.Modeling.Structures.SourceTerm term = FindInnerEnclosingTerm(innerValues, line, column);
+                    SourceTerm term = FindInnerEnclosingTerm(innerValues, line, column);
                     if (term != null)
                         return term;
                     else
                         continue;
                 }
-                Microsoft.Modeling.Structures.SourceTerm inner = value as Microsoft.Modeling.Structures.SourceTerm;
+                SourceTerm inner = value as SourceTerm;
                 if (inner != null)
                 {
                     if (inner.BeginLine < line || (inner.BeginLine == line && inner.BeginColumn <= column))
@@ -312,15 +312,15 @@ namespace Microsoft.Modeling.Languages.Tools
             return null;
         }
 
-        Microsoft.Modeling.Structures.SourceTerm FindInnerEnclosingTerm(Microsoft.Modeling.Structures.SourceTerm term, int line, int column)
+        SourceTerm FindInnerEnclosingTerm(SourceTerm term, int line, int column)
         {
-            ITermAdapter adapter = Microsoft.Modeling.Structures.SourceTermAdapter.Instance;
+            ITermAdapter adapter = SourceTermAdapter.Instance;
             if (term != null)
             {
                 IEnumerable values = adapter.GetValues(term);
                 if (values != null)
                 {
-                    Microsoft.Modeling.Structures.SourceTerm inner = this.FindInnerEnclosingTerm(values, line, column);
+                    SourceTerm inner = this.FindInnerEnclosingTerm(values, line, column);
                     if (inner != null)
                         return inner;
                 }
@@ -351,8 +351,8 @@ namespace Microsoft.Modeling.Languages.Tools
                             if (is_samfile && sampleRoot != null)
                             {
                                 TextSpan res = span[0];
-                                Microsoft.Modeling.Structures.SourceTerm inner0 = this.FindInnerEnclosingTerm(sampleRoot, res.iStartLine, res.iStartIndex);
-                                Microsoft.Modeling.Structures.SourceTerm inner1 = this.FindInnerEnclosingTerm(sampleRoot, res.iEndLine, res.iEndIndex);
+                                SourceTerm inner0 = this.FindInnerEnclosingTerm(sampleRoot, res.iStartLine, res.iStartIndex);
+                                SourceTerm inner1 = this.FindInnerEnclosingTerm(sampleRoot, res.iEndLine, res.iEndIndex);
 
                                 Interval<AuthoringServices.SourcePoint> range0 = null;
                                 Interval<AuthoringServices.SourcePoint> range1 = null;
@@ -495,7 +495,7 @@ namespace Microsoft.Modeling.Languages.Tools
                 int maxLine;
                 int visibleLines;
                 int firstVisibleLine;
-                if (ErrorHandler.Failed(view.GetScrollInfo((int)Microsoft.VisualStudio.TextManager.Interop.SB.SB_VERT, out minLine, out maxLine, out visibleLines, out firstVisibleLine)))
+                if (ErrorHandler.Failed(view.GetScrollInfo((int)SB.SB_VERT, out minLine, out maxLine, out visibleLines, out firstVisibleLine)))
                     return;
                 source.InvalidateColorCache(firstVisibleLine, firstVisibleLine + visibleLines);
                 source.Recolorize(firstVisibleLine, firstVisibleLine + visibleLines);
