@@ -41,7 +41,7 @@ namespace Microsoft.Modeling.Languages.Tools
             }
             else if (guidCmdGroup == VSConstants.GUID_VSStandardCommandSet97)
             {
-                VSConstants.VSStd97CmdID id = (VSConstants.VSStd97CmdID)(int)nCmdId;
+                VSConstants.VSStd97CmdID id = (VSConstants.VSStd97CmdID)nCmdId;
                 switch (id)
                 {
                     case VSConstants.VSStd97CmdID.GotoDefn:
@@ -54,7 +54,7 @@ namespace Microsoft.Modeling.Languages.Tools
             }
             else if (guidCmdGroup == VSConstants.VSStd2K)
             {
-                VSConstants.VSStd2KCmdID id = (VSConstants.VSStd2KCmdID)(int)nCmdId;
+                VSConstants.VSStd2KCmdID id = (VSConstants.VSStd2KCmdID)nCmdId;
                 switch (id)
                 {
                     // these values have been experimentally determined to
@@ -67,7 +67,7 @@ namespace Microsoft.Modeling.Languages.Tools
                     case VSConstants.VSStd2KCmdID.EOL:
                     case VSConstants.VSStd2KCmdID.EOL_EXT:
                         result = base.ExecCommand(ref guidCmdGroup, nCmdId, nCmdexecopt, pvaIn, pvaOut);
-                        this.Source.OnCommand(this.TextView, (VSConstants.VSStd2KCmdID)(int)nCmdId, '\0');
+                        this.Source.OnCommand(this.TextView, (VSConstants.VSStd2KCmdID)nCmdId, '\0');
                         return result;
                 }
             }
@@ -81,7 +81,7 @@ namespace Microsoft.Modeling.Languages.Tools
             {
                 int line, column;
                 int hr = this.TextView.GetCaretPos(out line, out column);
-                if (hr != 0)
+                if (hr != VSConstants.S_OK)
                     throw new Exception();
 
                 AuthoringToken token = null;
@@ -126,7 +126,7 @@ namespace Microsoft.Modeling.Languages.Tools
             {
                 int line, column;
                 int hr = this.TextView.GetCaretPos(out line, out column);
-                if (hr != 0)
+                if (hr != VSConstants.S_OK)
                     throw new Exception();
 
                 AuthoringToken token = null;
@@ -147,7 +147,7 @@ namespace Microsoft.Modeling.Languages.Tools
             VSOBSEARCHCRITERIA2 searchCriteria = new VSOBSEARCHCRITERIA2();
             searchCriteria.dwCustom = 0;
             searchCriteria.eSrchType = VSOBSEARCHTYPE.SO_SUBSTRING;
-            searchCriteria.grfOptions = 0x00001001;
+            searchCriteria.grfOptions = (uint)_VSOBSEARCHOPTIONS2.VSOBSO_LISTREFERENCES | (uint)_VSOBSEARCHOPTIONS.VSOBSO_CASESENSITIVE;
             searchCriteria.pIVsNavInfo = list;
             searchCriteria.szName = "C# Power Tools";
 
@@ -167,7 +167,7 @@ namespace Microsoft.Modeling.Languages.Tools
         {
             if (guidCmdGroup == VSConstants.GUID_VSStandardCommandSet97)
             {
-                VSConstants.VSStd97CmdID id = (VSConstants.VSStd97CmdID)(int)nCmdId;
+                VSConstants.VSStd97CmdID id = (VSConstants.VSStd97CmdID)nCmdId;
                 switch (id)
                 {
                     case VSConstants.VSStd97CmdID.GotoDefn:
@@ -177,7 +177,7 @@ namespace Microsoft.Modeling.Languages.Tools
             }
             else if (guidCmdGroup == VSConstants.VSStd2K)
             {
-                VSConstants.VSStd2KCmdID id = (VSConstants.VSStd2KCmdID)(int)nCmdId;
+                VSConstants.VSStd2KCmdID id = (VSConstants.VSStd2KCmdID)nCmdId;
                 switch (id)
                 {
                     // these values have been experimentally determined to

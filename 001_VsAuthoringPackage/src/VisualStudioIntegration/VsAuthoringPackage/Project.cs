@@ -346,7 +346,7 @@ namespace Microsoft.Modeling.Languages.Tools
 
                     if (secondaryView != null)
                     {
-                        if (view.GetSelectionSpan(span) == 0)
+                        if (view.GetSelectionSpan(span) == VSConstants.S_OK)
                         {
                             if (is_samfile && sampleRoot != null)
                             {
